@@ -91,9 +91,8 @@ namespace Microsoft.SystemsManagementServer.Automation
 				this.EnsureLazyPropertiesLoaded();
 				return this.m_eRefreshType;
 			}
-			// The setter does not mark lazy properties as loaded, so a later lazy load reads the
-			// server value and overwrites a value set here before it.
-			set { this.m_eRefreshType = value; }
+			// The lazy load runs first, so it cannot later replace the value set here.
+			set { this.EnsureLazyPropertiesLoaded(); this.m_eRefreshType = value; }
 		}
 
 		/// <summary>
@@ -400,8 +399,8 @@ namespace Microsoft.SystemsManagementServer.Automation
 		/// </summary>
         public void OrphanCollection()
         {
-            // Every parent link except the link to COLLROOT is deleted, so a collection that has
-            // no COLLROOT link ends up with no parent at all.
+            // Every parent link except the link to COLLROOT is deleted, and the collection is then
+            // linked under COLLROOT unless it already is.
             string sQuery = "SELECT * FROM SMS_CollectToSubCollect WHERE subCollectionID=\"" + CollectionID +
                             "\" AND parentCollectionID != \"COLLROOT\"";
 
@@ -411,6 +410,11 @@ namespace Microsoft.SystemsManagementServer.Automation
             {
                 oCTSC.Delete(new DeleteOptions(m_oProvider.Context, ManagementOptions.InfiniteTimeout));
             }
+
+            sQuery = "SELECT * FROM SMS_CollectToSubCollect WHERE subCollectionID=\"" + SDKHelper.EscapeWMIString(CollectionID) +
+                     "\" AND parentCollectionID=\"COLLROOT\"";
+            if (m_oProvider.Connection.ExecuteQuery(sQuery).Count == 0)
+                m_oProvider.Collections.CreateCollectionLink(null, this);
         }
         
         /// <summary>

@@ -129,16 +129,16 @@ namespace Microsoft.SystemsManagementServer.Automation
 			if(oPorts!=null)
 			{
 				string sPorts=(string)oPorts.GetPropertyValue("Value1");
-				// Without a description list the port list stands in for it, so each port becomes
-				// its own description.
+				// Without a description list the port list, tab separated, stands in for it, so each
+				// port becomes its own description.
 				string sPortDescs="";
 				if(oPortDescs!=null)
 					sPortDescs=(string)oPortDescs.GetPropertyValue("Value1");
 				else
-					sPortDescs=sPorts;
-				// An empty port or description string leaves the list empty rather than parsing
-				// one blank entry.
-				if(sPorts!="" && sPortDescs!="")
+					sPortDescs=sPorts.Replace(',','\t');
+				// An empty port string leaves the list empty rather than parsing one blank entry;
+				// an empty description string is one port's empty description.
+				if(sPorts!="")
 				{
 					// Ports are comma separated while descriptions are tab separated, so a
 					// description may contain commas but not tabs.

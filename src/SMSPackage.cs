@@ -74,13 +74,13 @@ namespace Microsoft.SystemsManagementServer.Automation
 		{
 			get 
 			{ 
-				// The setter does not set the loaded flag, so a value assigned before any get is
-				// replaced by the server value on the first get.
 				EnsureLazyPropertiesLoaded();
 				return m_oRefreshSchedule; 
 			}
 			set
 			{
+				// The lazy load runs first, so it cannot later replace the value set here.
+				EnsureLazyPropertiesLoaded();
 				m_oRefreshSchedule = value;
 			}
 		}
@@ -265,7 +265,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 			ForcedDisconnectDelay = Convert.ToInt32(oPackage.GetPropertyValue("ForcedDisconnectDelay"));
 			ForcedDisconnectNumRetries = Convert.ToInt32(oPackage.GetPropertyValue("ForcedDisconnectNumRetries"));
 			// Unknown or mixed-case sender names map to Standard, and the enum name is stored.
-			// Save writes this name back as is, not the sender string from AddressTypeToString.
+			// Save turns this name back into the sender string with AddressTypeToString.
 			PreferredAddressType = (StringToAddressType((String) oPackage.GetPropertyValue("PreferredAddressType")).ToString());
 			IgnoreAddressSchedule = (bool) oPackage.GetPropertyValue("IgnoreAddressSchedule");
 
@@ -381,7 +381,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 			oPackage.SetPropertyValue("Name", Name);
 			oPackage.SetPropertyValue("PkgFlags", PkgFlags);
 			oPackage.SetPropertyValue("PkgSourcePath", PkgSourcePath);
-			oPackage.SetPropertyValue("PreferredAddressType", PreferredAddressType);		
+			oPackage.SetPropertyValue("PreferredAddressType", AddressTypeToString((AddressTypes) Enum.Parse(typeof(AddressTypes), PreferredAddressType)));
 			oPackage.SetPropertyValue("Priority", (uint) Priority);
 			oPackage.SetPropertyValue("ShareName", ShareName);
 			oPackage.SetPropertyValue("ShareType", (uint) ShareType);

@@ -53,6 +53,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 			m_oProvider = oPackage.Provider;
 			m_oPackage = oPackage;
 
+			m_sAccount = sAccount;
 			m_eType = eType;
 			m_eRights = eRights;
 

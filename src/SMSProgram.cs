@@ -717,7 +717,8 @@ namespace Microsoft.SystemsManagementServer.Automation
 				string sName = sDependentProgram.Substring(iPos + 2);
 
 				// Busca o pacote
-				SMSPackage oDependentPackage = m_oProvider.Packages.Get(sPackageID);
+				SMSPackage oDependentPackage = null;
+				try {oDependentPackage = m_oProvider.Packages.Get(sPackageID);} catch (ManagementException) {}
 				// When the package is not found, the dependent program is left null.
 				if (oDependentPackage == null)
 					DependentProgram = null;

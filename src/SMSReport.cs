@@ -384,7 +384,8 @@ namespace Microsoft.SystemsManagementServer.Automation
 				EnsureLazyPropertiesLoaded();
 				return m_sSQLQuery;
 			}
-			set {m_sSQLQuery = value;}
+			// The lazy load runs first, so it cannot later replace the value set here.
+			set {EnsureLazyPropertiesLoaded(); m_sSQLQuery = value;}
 		}
 
 		/// <summary>

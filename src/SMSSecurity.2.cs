@@ -91,6 +91,18 @@ namespace Microsoft.SystemsManagementServer.Automation
     public DateTime StartTime;
 
     public abstract ManagementObject GetWMIToken( WMIConnection oConnection );
+
+    /// <summary>
+    /// Writes the durations that every WMI token type shares, as GetTokenString encodes them
+    /// </summary>
+    /// <returns>The same WMI token object</returns>
+    internal ManagementObject SetWMIDurations( ManagementObject oMgtToken )
+    {
+      oMgtToken.SetPropertyValue( "DayDuration", DayDuration );
+      oMgtToken.SetPropertyValue( "HourDuration", HourDuration );
+      oMgtToken.SetPropertyValue( "MinuteDuration", MinuteDuration );
+      return oMgtToken;
+    }
     
     /// <summary>
     /// Encodes the second dword in the token string (all types share the first dword)
@@ -290,13 +302,14 @@ namespace Microsoft.SystemsManagementServer.Automation
       uint uiHourDuration = ( uint ) oWMISchedToken.GetPropertyValue( "HourDuration" );
       uint uiMinuteDuration = ( uint ) oWMISchedToken.GetPropertyValue( "MinuteDuration" );
 
+      SMSScheduleToken oToken = null;
+
       switch ( oWMISchedToken.ClassPath.ClassName )
       {
 
-        // The base durations read above are not copied onto any of the returned tokens, so they
-        // come back as 0.
         case "SMS_ST_NonRecurring":
-          return new SMSScheduleToken_NonRecurring( dtStartTime, bIsGMT );
+          oToken = new SMSScheduleToken_NonRecurring( dtStartTime, bIsGMT );
+          break;
 
         case "SMS_ST_RecurInterval":
           uint uiDaySpan = ( uint ) oWMISchedToken.GetPropertyValue( "DaySpan" );
@@ -305,16 +318,18 @@ namespace Microsoft.SystemsManagementServer.Automation
 
           // The span precedence here is days, then hours, then minutes. This is the reverse of
           // ReadFromTokenString, so if several spans are set, the two decoders disagree.
-          if ( uiDaySpan != 0 ) return new SMSScheduleToken_RecurInterval( IntervalTypes.Days, (int)uiDaySpan, dtStartTime, bIsGMT );
-          if ( uiHourSpan != 0 ) return new SMSScheduleToken_RecurInterval( IntervalTypes.Hours, (int)uiHourSpan, dtStartTime, bIsGMT );
-          else return new SMSScheduleToken_RecurInterval( IntervalTypes.Minutes, (int)uiMinuteSpan, dtStartTime, bIsGMT );
+          if ( uiDaySpan != 0 ) oToken = new SMSScheduleToken_RecurInterval( IntervalTypes.Days, (int)uiDaySpan, dtStartTime, bIsGMT );
+          else if ( uiHourSpan != 0 ) oToken = new SMSScheduleToken_RecurInterval( IntervalTypes.Hours, (int)uiHourSpan, dtStartTime, bIsGMT );
+          else oToken = new SMSScheduleToken_RecurInterval( IntervalTypes.Minutes, (int)uiMinuteSpan, dtStartTime, bIsGMT );
+          break;
 
         case "SMS_ST_RecurMonthlyByDate":
 
           uint uiMonthDay = ( uint ) oWMISchedToken.GetPropertyValue( "MonthDay" );
           uint uiForNumberOfMonthsDate = ( uint ) oWMISchedToken.GetPropertyValue( "ForNumberOfMonths" );
 
-          return new SMSScheduleToken_RecurMonthlyByDate( (int)uiMonthDay, (int)uiForNumberOfMonthsDate, dtStartTime, bIsGMT );
+          oToken = new SMSScheduleToken_RecurMonthlyByDate( (int)uiMonthDay, (int)uiForNumberOfMonthsDate, dtStartTime, bIsGMT );
+          break;
 
         case "SMS_ST_RecurMonthlyByWeekday":
 
@@ -325,18 +340,27 @@ namespace Microsoft.SystemsManagementServer.Automation
           WeekDays eWeekdayMonthly = GetWeekDayFromID( uiDayWeekday );
           WeekOrders eWeekOrderMonthly = GetWeekOrderFromID( uiWeekOrder );
 
-          return new SMSScheduleToken_RecurMonthlyByWeekday( eWeekdayMonthly, eWeekOrderMonthly, (int)uiForNumberOfMonthsWeekday, dtStartTime, bIsGMT );
+          oToken = new SMSScheduleToken_RecurMonthlyByWeekday( eWeekdayMonthly, eWeekOrderMonthly, (int)uiForNumberOfMonthsWeekday, dtStartTime, bIsGMT );
+          break;
 
         case "SMS_ST_RecurWeekly":
           uint uiDayWeekly = ( uint ) oWMISchedToken.GetPropertyValue( "Day" );
           uint uiNumberOfWeeks = ( uint ) oWMISchedToken.GetPropertyValue( "ForNumberOfWeeks" );
           WeekDays eWeekDayWeekly = GetWeekDayFromID( uiDayWeekly );
 
-          return new SMSScheduleToken_RecurWeekly( eWeekDayWeekly, (int)uiNumberOfWeeks, dtStartTime, bIsGMT );
+          oToken = new SMSScheduleToken_RecurWeekly( eWeekDayWeekly, (int)uiNumberOfWeeks, dtStartTime, bIsGMT );
+          break;
 
       }
       //Unrecognized token type
-      return null;
+      if ( oToken == null ) return null;
+
+      // As in ReadFromTokenString, the durations are applied after construction.
+      oToken.DayDuration = (int)uiDayDuration;
+      oToken.HourDuration = (int)uiHourDuration;
+      oToken.MinuteDuration = (int)uiMinuteDuration;
+
+      return oToken;
     }
 
     /// <summary>
@@ -499,7 +523,7 @@ namespace Microsoft.SystemsManagementServer.Automation
       oMgtToken.SetPropertyValue( "StartTime", SDKHelper.ConvertDateTimeToSMSTime( StartTime ) );
       oMgtToken.SetPropertyValue( "IsGMT", IsGMT );
 
-      return oMgtToken;
+      return SetWMIDurations( oMgtToken );
     }
 
     /// <summary>
@@ -571,7 +595,7 @@ namespace Microsoft.SystemsManagementServer.Automation
         case IntervalTypes.Minutes: oMgtToken.SetPropertyValue( "MinuteSpan", this.Interval ); break;
       }
 
-      return oMgtToken;
+      return SetWMIDurations( oMgtToken );
     }
 
     internal override uint EncodeSecondDWORD()
@@ -644,7 +668,7 @@ namespace Microsoft.SystemsManagementServer.Automation
       oMgtToken.SetPropertyValue( "Day", GetIDForWeekDay( this.WeekDay ) );
       oMgtToken.SetPropertyValue( "ForNumberOfWeeks", this.NumberOfWeeks );
 
-      return oMgtToken;
+      return SetWMIDurations( oMgtToken );
     }
 
     internal override uint EncodeSecondDWORD()
@@ -712,7 +736,7 @@ namespace Microsoft.SystemsManagementServer.Automation
       oMgtToken.SetPropertyValue( "WeekOrder", GetIDForWeekOrder( this.WeekOrder ) );
       oMgtToken.SetPropertyValue( "ForNumberOfMonths", this.NumberOfMonths );
 
-      return oMgtToken;
+      return SetWMIDurations( oMgtToken );
     }
 
     internal override uint EncodeSecondDWORD()
@@ -777,7 +801,7 @@ namespace Microsoft.SystemsManagementServer.Automation
       oMgtToken.SetPropertyValue( "MonthDay", this.MonthDay );
       oMgtToken.SetPropertyValue( "ForNumberOfMonths", this.NumberOfMonths );
 
-      return oMgtToken;
+      return SetWMIDurations( oMgtToken );
     }
 
     internal override uint EncodeSecondDWORD()

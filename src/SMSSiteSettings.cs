@@ -1018,9 +1018,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 					throw new ArgumentException ("Changing Site Server security mode to Standard is NOT SUPPORTED!");
 
 				ManagementObject smsSiteDefinition = SMS_SCI_SiteDefinition;
-				// This writes the name "SecurityMode", while the getter reads "Security Mode". The
-				// two names differ and are kept as they stand.
-				SetEmbeddedProperty( smsSiteDefinition, "SecurityMode", (int) 0, "Advanced", "" );
+				SetEmbeddedProperty( smsSiteDefinition, "Security Mode", (int) 0, "Advanced", "" );
 				smsSiteDefinition.Put( new PutOptions( Context ) );
 				AutoCommit ();
 			}

@@ -240,6 +240,8 @@ namespace System.Management
 			m_alObjects = alObjects;
 		}
 
+		public int Count { get { return m_alObjects.Count; } }
+
 		public IEnumerator GetEnumerator()
 		{
 			return m_alObjects.GetEnumerator();
