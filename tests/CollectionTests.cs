@@ -9,11 +9,6 @@ namespace Automation.Tests
 {
 	public class CollectionTests
 	{
-		private static List<T> List<T>(System.Collections.IEnumerable cItems)
-		{
-			return cItems.Cast<T>().ToList();
-		}
-
 		[Fact]
 		public void CreateEditAndSaveACollection()
 		{
@@ -58,7 +53,7 @@ namespace Automation.Tests
 			oCollection.RefreshType = CollectionRefreshTypes.Manual;
 			oCollection.Save();
 
-			SMSCollection oListed = List<SMSCollection>(oProvider.Collections).Find(c => c.CollectionID == oCollection.CollectionID);
+			SMSCollection oListed = oProvider.Collections.Cast<SMSCollection>().ToList().Find(c => c.CollectionID == oCollection.CollectionID);
 			oListed.RefreshType = CollectionRefreshTypes.Periodic;
 			oListed.Save();
 
@@ -73,12 +68,12 @@ namespace Automation.Tests
 			oProvider.Collections.CreateCollectionLink(null, oCollection);
 
 			Assert.Equal("All Systems", oProvider.Collections.Get("SMS00001").Name);
-			Assert.Contains(List<SMSCollection>(oProvider.Collections), c => c.CollectionID == oCollection.CollectionID);
+			Assert.Contains(oProvider.Collections.Cast<SMSCollection>().ToList(), c => c.CollectionID == oCollection.CollectionID);
 			Assert.Contains(oProvider.Collections.RootCollections, c => c.CollectionID == "SMS00001");
 			Assert.Contains(oProvider.Collections.RootCollections, c => c.CollectionID == oCollection.CollectionID);
 
 			oProvider.Collections.Delete(oCollection);
-			Assert.DoesNotContain(List<SMSCollection>(oProvider.Collections), c => c.CollectionID == oCollection.CollectionID);
+			Assert.DoesNotContain(oProvider.Collections.Cast<SMSCollection>().ToList(), c => c.CollectionID == oCollection.CollectionID);
 			Assert.DoesNotContain(oProvider.Collections.RootCollections, c => c.CollectionID == oCollection.CollectionID);
 			Assert.Throws<ManagementException>(() => oProvider.Collections.Get(oCollection.CollectionID));
 		}

@@ -9,14 +9,6 @@ namespace Automation.Tests
 {
 	public class PackageTests
 	{
-		private static List<T> List<T>(System.Collections.IEnumerable cItems)
-		{
-			List<T> alItems = new List<T>();
-			foreach (T oItem in cItems)
-				alItems.Add(oItem);
-			return alItems;
-		}
-
 		[Fact]
 		public void CreateEditAndSaveAPackage()
 		{
@@ -65,9 +57,9 @@ namespace Automation.Tests
 			SMSPackage oPackage = oProvider.Packages.Create("To delete");
 
 			Assert.Equal("To delete", oProvider.Packages.Get(oPackage.PackageID).Name);
-			Assert.Contains(List<SMSPackage>(oProvider.Packages), p => p.PackageID == oPackage.PackageID);
+			Assert.Contains(oProvider.Packages.Cast<SMSPackage>().ToList(), p => p.PackageID == oPackage.PackageID);
 			oProvider.Packages.Delete(oPackage);
-			Assert.DoesNotContain(List<SMSPackage>(oProvider.Packages), p => p.PackageID == oPackage.PackageID);
+			Assert.DoesNotContain(oProvider.Packages.Cast<SMSPackage>().ToList(), p => p.PackageID == oPackage.PackageID);
 			Assert.Throws<ManagementException>(() => oProvider.Packages.Get(oPackage.PackageID));
 		}
 
@@ -91,7 +83,7 @@ namespace Automation.Tests
 			oPackage.RefreshSchedule = new SMSScheduleToken_RecurInterval(IntervalTypes.Days, 1);
 			oPackage.Save();
 
-			SMSPackage oListed = List<SMSPackage>(oProvider.Packages).Find(p => p.PackageID == oPackage.PackageID);
+			SMSPackage oListed = oProvider.Packages.Cast<SMSPackage>().ToList().Find(p => p.PackageID == oPackage.PackageID);
 			oListed.RefreshSchedule = new SMSScheduleToken_RecurInterval(IntervalTypes.Hours, 6);
 			oListed.Save();
 
@@ -105,12 +97,12 @@ namespace Automation.Tests
 		{
 			SMSProvider oProvider = Site.Connect();
 			SMSPackage oPackage = oProvider.Packages.Create("Distributed");
-			oPackage.DistributionPoints.Add(List<SMSDistributionPoint>(oProvider.GetSiteSettings().DistributionPoints)[0]);
-			DateTime dtBefore = List<SMSPackageDistributionPoint>(oPackage.DistributionPoints)[0].LastRefreshTime;
+			oPackage.DistributionPoints.Add(oProvider.GetSiteSettings().DistributionPoints.Cast<SMSDistributionPoint>().ToList()[0]);
+			DateTime dtBefore = oPackage.DistributionPoints.Cast<SMSPackageDistributionPoint>().ToList()[0].LastRefreshTime;
 
 			oPackage.UpdateDistributionPoints();
 
-			DateTime dtAfter = List<SMSPackageDistributionPoint>(oPackage.DistributionPoints)[0].LastRefreshTime;
+			DateTime dtAfter = oPackage.DistributionPoints.Cast<SMSPackageDistributionPoint>().ToList()[0].LastRefreshTime;
 			Assert.True(dtAfter > dtBefore);
 			Assert.True(dtAfter > DateTime.Now.AddMinutes(-5));
 		}
@@ -146,9 +138,9 @@ namespace Automation.Tests
 			Assert.Equal(2, oLoaded.SupportedOperatingSystems.Count);
 			Assert.True(oLoaded.SupportedOperatingSystems.Contains(SMSSupportedPlatform.Allx64Vista));
 
-			Assert.Equal(new[] { "Patch", "Setup" }, List<SMSProgram>(oPackage.Programs).ConvertAll(p => p.ProgramName).OrderBy(s => s).ToArray());
+			Assert.Equal(new[] { "Patch", "Setup" }, oPackage.Programs.Cast<SMSProgram>().ToList().ConvertAll(p => p.ProgramName).OrderBy(s => s).ToArray());
 			oPackage.Programs.Delete(oLoaded);
-			Assert.Single(List<SMSProgram>(oPackage.Programs));
+			Assert.Single(oPackage.Programs.Cast<SMSProgram>().ToList());
 			Assert.Throws<ManagementException>(() => oPackage.Programs.Get("Patch"));
 		}
 
@@ -184,7 +176,7 @@ namespace Automation.Tests
 
 			oProvider.Packages.Delete(oBase);
 
-			SMSProgram oListed = List<SMSProgram>(oPackage.Programs)[0];
+			SMSProgram oListed = oPackage.Programs.Cast<SMSProgram>().ToList()[0];
 			Assert.Equal("Addon setup", oListed.ProgramName);
 			Assert.Null(oListed.DependentProgram);
 		}
@@ -198,7 +190,7 @@ namespace Automation.Tests
 			oPackage.AccessAccounts.Add("CORP\\Helpdesk", AccessAccountTypes.Group, AccessAccountRights.FullControl);
 			Assert.Equal("CORP\\alice", oAccount.Account);
 
-			List<SMSPackageAccessAccount> alAccounts = List<SMSPackageAccessAccount>(oPackage.AccessAccounts);
+			List<SMSPackageAccessAccount> alAccounts = oPackage.AccessAccounts.Cast<SMSPackageAccessAccount>().ToList();
 			SMSPackageAccessAccount oUser = alAccounts.Find(a => a.Account == "CORP\\alice");
 			SMSPackageAccessAccount oGroup = alAccounts.Find(a => a.Account == "CORP\\Helpdesk");
 			Assert.Equal(AccessAccountTypes.User, oUser.Type);
@@ -208,15 +200,15 @@ namespace Automation.Tests
 				oProvider.Connection.ExecuteQuery("SELECT * FROM SMS_PackageAccessByUsers WHERE PackageID=\"" + oPackage.PackageID + "\" AND Access=101").Cast<ManagementObject>().First().GetPropertyValue("UserName"));
 
 			oUser.Rights = AccessAccountRights.Change;
-			Assert.Equal(AccessAccountRights.Change, List<SMSPackageAccessAccount>(oPackage.AccessAccounts).Find(a => a.Account == "CORP\\alice").Rights);
+			Assert.Equal(AccessAccountRights.Change, oPackage.AccessAccounts.Cast<SMSPackageAccessAccount>().ToList().Find(a => a.Account == "CORP\\alice").Rights);
 			oPackage.AccessAccounts.Remove(oUser);
-			Assert.Single(List<SMSPackageAccessAccount>(oPackage.AccessAccounts));
+			Assert.Single(oPackage.AccessAccounts.Cast<SMSPackageAccessAccount>().ToList());
 
 			Assert.Equal(AccessAccountRights.NoAccess, oPackage.AccessAccounts.GenericGuestsRights);
 			oPackage.AccessAccounts.GenericUsersRights = AccessAccountRights.Read;
 			oPackage.AccessAccounts.GenericUsersRights = AccessAccountRights.Change;
 			Assert.Equal(AccessAccountRights.Change, oPackage.AccessAccounts.GenericUsersRights);
-			Assert.Equal(2, List<SMSPackageAccessAccount>(oPackage.AccessAccounts).Count);
+			Assert.Equal(2, oPackage.AccessAccounts.Cast<SMSPackageAccessAccount>().ToList().Count);
 		}
 
 		[Fact]
@@ -230,18 +222,18 @@ namespace Automation.Tests
 		public void PackageDistributionPointsAddListAndRemove()
 		{
 			SMSProvider oProvider = Site.Connect();
-			SMSDistributionPoint oPoint = List<SMSDistributionPoint>(oProvider.GetSiteSettings().DistributionPoints)[0];
+			SMSDistributionPoint oPoint = oProvider.GetSiteSettings().DistributionPoints.Cast<SMSDistributionPoint>().ToList()[0];
 			SMSPackage oPackage = oProvider.Packages.Create("On a DP");
 			oPackage.DistributionPoints.Add(oPoint);
 
-			SMSPackageDistributionPoint oListed = Assert.Single(List<SMSPackageDistributionPoint>(oPackage.DistributionPoints));
+			SMSPackageDistributionPoint oListed = Assert.Single(oPackage.DistributionPoints.Cast<SMSPackageDistributionPoint>().ToList());
 			Assert.Equal("ABC", oListed.SiteCode);
 			Assert.Equal(oPoint.OwnerSite.SiteName, oListed.SiteName);
 			Assert.Equal(oPoint.NALPath, oListed.ServerNalPath);
 			Assert.Equal("SMSSERVER", oListed.DistributionPoint.MachineName);
 
 			oPackage.DistributionPoints.Remove(oListed);
-			Assert.Empty(List<SMSPackageDistributionPoint>(oPackage.DistributionPoints));
+			Assert.Empty(oPackage.DistributionPoints.Cast<SMSPackageDistributionPoint>().ToList());
 		}
 	}
 }

@@ -11,7 +11,6 @@ namespace System.Management
 	#region Errors
 	internal enum ManagementStatus
 	{
-		Failed = -2147217407,
 		NotFound = -2147217406,
 		InvalidParameter = -2147217400,
 		TypeMismatch = -2147217403,
@@ -170,7 +169,6 @@ namespace System.Management
 	{
 		public static readonly TimeSpan InfiniteTimeout = TimeSpan.MaxValue;
 		public ManagementNamedValueCollection Context;
-		public TimeSpan Timeout = InfiniteTimeout;
 	}
 
 	public class ObjectGetOptions : ManagementOptions
@@ -187,12 +185,12 @@ namespace System.Management
 	public class DeleteOptions : ManagementOptions
 	{
 		public DeleteOptions() {}
-		public DeleteOptions(ManagementNamedValueCollection oContext, TimeSpan tsTimeout) { Context = oContext; Timeout = tsTimeout; }
+		public DeleteOptions(ManagementNamedValueCollection oContext, TimeSpan tsTimeout) { Context = oContext; }
 	}
 
 	public class InvokeMethodOptions : ManagementOptions
 	{
-		public InvokeMethodOptions(ManagementNamedValueCollection oContext, TimeSpan tsTimeout) { Context = oContext; Timeout = tsTimeout; }
+		public InvokeMethodOptions(ManagementNamedValueCollection oContext, TimeSpan tsTimeout) { Context = oContext; }
 	}
 
 	public class EnumerationOptions : ManagementOptions

@@ -192,6 +192,24 @@ namespace System.Management
 			return null;
 		}
 
+		/// <summary>
+		/// The entry a session holds for an item, added if it holds none yet.
+		/// </summary>
+		private static Held Hold(List<Held> alHeld, string sNamespace, ManagementBaseObject oItem)
+		{
+			string sIdentity = IdentityOf(oItem);
+			Held oHeld = FindHeld(alHeld, sNamespace, sIdentity);
+			if (oHeld == null)
+			{
+				oHeld = new Held();
+				oHeld.Namespace = sNamespace;
+				oHeld.Identity = sIdentity;
+				oHeld.SiteCode = (string) oItem.GetPropertyValue("SiteCode");
+				alHeld.Add(oHeld);
+			}
+			return oHeld;
+		}
+
 		private ManagementObject CopyOut(ManagementScope oScope, ManagementBaseObject oObject)
 		{
 			return oObject.CopyTo(new ManagementObject(oScope, oObject.m_oClass, oObject.m_sClassName, oObject.m_oClass.Keys.Count == 0 ? null : RelativePathOf(oObject)));
@@ -235,18 +253,7 @@ namespace System.Management
 				string sIdentity = IdentityOf(oStored);
 				List<Held> alHeld = SessionOf(oContext);
 				if (alHeld != null && IsSiteControlItem(oStored.m_sClassName))
-				{
-					Held oHeld = FindHeld(alHeld, sNamespace, sIdentity);
-					if (oHeld == null)
-					{
-						oHeld = new Held();
-						oHeld.Namespace = sNamespace;
-						oHeld.Identity = sIdentity;
-						oHeld.SiteCode = (string) oStored.GetPropertyValue("SiteCode");
-						alHeld.Add(oHeld);
-					}
-					oHeld.Object = oStored;
-				}
+					Hold(alHeld, sNamespace, oStored).Object = oStored;
 				else
 				{
 					int iIndex = alStore.FindIndex(o => IdentityOf(o) == sIdentity);
@@ -268,18 +275,7 @@ namespace System.Management
 				string sIdentity = IdentityOf(oObject);
 				List<Held> alHeld = SessionOf(oContext);
 				if (alHeld != null && IsSiteControlItem(oObject.m_sClassName))
-				{
-					Held oHeld = FindHeld(alHeld, sNamespace, sIdentity);
-					if (oHeld == null)
-					{
-						oHeld = new Held();
-						oHeld.Namespace = sNamespace;
-						oHeld.Identity = sIdentity;
-						oHeld.SiteCode = (string) oObject.GetPropertyValue("SiteCode");
-						alHeld.Add(oHeld);
-					}
-					oHeld.Object = null;
-				}
+					Hold(alHeld, sNamespace, oObject).Object = null;
 				else
 					Store(sNamespace).RemoveAll(o => IdentityOf(o) == sIdentity);
 			}
