@@ -1,6 +1,6 @@
 // Stand-in for WMI and the site's provider (see README.md): the WQL the library sends.
 // SELECT *, a property list or alias.*; FROM class [AS alias]; INNER JOIN class AS b ON a.p = b.q;
-// WHERE comparisons (=, !=, <>) joined by AND, over qualified or bare property names, double- or
+// WHERE comparisons (= and !=) joined by AND, over qualified or bare property names, double- or
 // single-quoted strings with \" and \\ escapes, bare numbers and TRUE/FALSE. Keywords in any case.
 using System;
 using System.Collections.Generic;
@@ -259,7 +259,7 @@ namespace System.Management
 					oToken.Kind = 's';
 					oToken.Text = sbText.ToString();
 				}
-				else if ((c == '!' || c == '<') && i + 1 < s.Length && s[i + 1] == (c == '!' ? '=' : '>'))
+				else if (c == '!' && i + 1 < s.Length && s[i + 1] == '=')
 				{
 					oToken.Kind = 'p';
 					oToken.Text = "!=";
