@@ -81,16 +81,11 @@ namespace System.Management
 		private Dictionary<string, string> m_dKeys = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
 		/// <summary>
-		/// Reads Class or Class.Key="v",Key2=3, with an optional namespace prefix ending in ':'.
-		/// Quoted values take \" and \\ escapes; bare values are kept as written.
+		/// Reads Class or Class.Key="v",Key2=3. Quoted values take \" and \\ escapes; bare values
+		/// are kept as written.
 		/// </summary>
 		public ManagementPath(string sPath)
 		{
-			int iColon = sPath.IndexOf(':');
-			int iDot = sPath.IndexOf('.');
-			int iQuote = sPath.IndexOf('"');
-			if (iColon >= 0 && (iDot < 0 || iColon < iDot) && (iQuote < 0 || iColon < iQuote))
-				sPath = sPath.Substring(iColon + 1);
 			m_sRelativePath = sPath;
 			int iEnd = sPath.IndexOfAny(new char[] { '.', '=' });
 			m_sClassName = iEnd < 0 ? sPath : sPath.Substring(0, iEnd);
