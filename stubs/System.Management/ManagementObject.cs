@@ -151,7 +151,6 @@ namespace System.Management
 
 		public ManagementScope Scope
 		{
-			get { return m_oScope; }
 			set { m_oScope = value; }
 		}
 

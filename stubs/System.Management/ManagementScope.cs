@@ -39,13 +39,12 @@ namespace System.Management
 	public class ManagementScope
 	{
 		private string m_sPath;
-		private ConnectionOptions m_oOptions;
 
 		public ManagementScope(string sPath) : this(sPath, new ConnectionOptions()) {}
 		public ManagementScope(string sPath, ConnectionOptions oOptions)
 		{
+			// No sign-in is checked: the credentials are not used.
 			m_sPath = sPath;
-			m_oOptions = oOptions;
 		}
 
 		/// <summary>
