@@ -760,7 +760,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 		public void Save()
 		{
 			// Obtém o programa através do pacote e do nome
-			string sPath = "SMS_Program.PackageID=\"" + m_oPackage.PackageID + "\",ProgramName=\"" + m_sProgramName + "\"";
+			string sPath = "SMS_Program.PackageID=\"" + m_oPackage.PackageID + "\",ProgramName=\"" + SDKHelper.EscapeWMIString(m_sProgramName) + "\"";
 			// The key path quotes both parts, for example PackageID ABC00001 and name Setup give
 			// SMS_Program.PackageID="ABC00001",ProgramName="Setup".
 			ManagementObject oProgram = m_oProvider.Connection.GetObject(sPath, m_oProvider.Context);
@@ -833,7 +833,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 		public void Delete()
 		{
 			// Obtém o caminho para o programa
-			string sPath = "SMS_Program.PackageID=\"" + m_oPackage.PackageID + "\",ProgramName=\"" + m_sProgramName + "\"";
+			string sPath = "SMS_Program.PackageID=\"" + m_oPackage.PackageID + "\",ProgramName=\"" + SDKHelper.EscapeWMIString(m_sProgramName) + "\"";
 
 			// Remove o objeto
 			m_oProvider.Connection.DeleteObject(sPath, m_oProvider.Context);

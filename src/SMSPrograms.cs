@@ -58,7 +58,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 		public Microsoft.SystemsManagementServer.Automation.SMSProgram Get(string sProgramName)
 		{
 			// Obtém o programa através do pacote e do nome
-			string sPath = "SMS_Program.PackageID=\"" + m_oPackage.PackageID + "\",ProgramName=\"" + sProgramName + "\"";
+			string sPath = "SMS_Program.PackageID=\"" + m_oPackage.PackageID + "\",ProgramName=\"" + SDKHelper.EscapeWMIString(sProgramName) + "\"";
 			// The name is placed between quotes in the key path together with the package ID.
 			ManagementObject oProgram = m_oProvider.Connection.GetObject(sPath, m_oProvider.Context);
 

@@ -191,7 +191,7 @@ namespace Microsoft.SystemsManagementServer.Automation {
 		public bool DeleteResources {get {return GetBit(9);} set{SetBit(9,value);}}
 		public bool ModifyResources {get {return GetBit(7);} set{SetBit(7,value);}}
 		public bool ReadResources {get {return GetBit(12);} set{SetBit(12,value);}}
-		public bool ViewCollectedFiles {get {return GetBit(9);} set{SetBit(9,value);}}
+		public bool ViewCollectedFiles {get {return GetBit(11);} set{SetBit(11,value);}}
 		public bool RemoteControl {get {return GetBit(5);} set{SetBit(5,value);}}
 
 		// Constructors

@@ -113,7 +113,7 @@ namespace Automation.Tests
 			SMSProvider oProvider = Site.Connect();
 			SMSPackage oPackage = oProvider.Packages.Create("With programs");
 			SMSProgram oSetup = oPackage.Programs.Create("Setup", "setup.exe");
-			SMSProgram oPatch = oPackage.Programs.Create("Patch", "patch.exe /q");
+			SMSProgram oPatch = oPackage.Programs.Create("Tools\\Patch \"quiet\"", "patch.exe /q");
 			oPatch.Comment = "After setup";
 			oPatch.RunMode = ProgramRunModes.Hidden;
 			oPatch.AfterRunningFlag = ProgramAfterRunningFlags.SMSReboots;
@@ -125,7 +125,7 @@ namespace Automation.Tests
 			oPatch.SupportedOperatingSystems.Add(SMSSupportedPlatform.Allx64Vista);
 			oPatch.Save();
 
-			SMSProgram oLoaded = oPackage.Programs.Get("Patch");
+			SMSProgram oLoaded = oPackage.Programs.Get("Tools\\Patch \"quiet\"");
 			Assert.Equal("patch.exe /q", oLoaded.CommandLine);
 			Assert.Equal("After setup", oLoaded.Comment);
 			Assert.Equal(ProgramRunModes.Hidden, oLoaded.RunMode);
@@ -138,10 +138,10 @@ namespace Automation.Tests
 			Assert.Equal(2, oLoaded.SupportedOperatingSystems.Count);
 			Assert.True(oLoaded.SupportedOperatingSystems.Contains(SMSSupportedPlatform.Allx64Vista));
 
-			Assert.Equal(new[] { "Patch", "Setup" }, oPackage.Programs.Cast<SMSProgram>().ToList().ConvertAll(p => p.ProgramName).OrderBy(s => s).ToArray());
+			Assert.Equal(new[] { "Setup", "Tools\\Patch \"quiet\"" }, oPackage.Programs.Cast<SMSProgram>().ToList().ConvertAll(p => p.ProgramName).OrderBy(s => s).ToArray());
 			oPackage.Programs.Delete(oLoaded);
 			Assert.Single(oPackage.Programs.Cast<SMSProgram>().ToList());
-			Assert.Throws<ManagementException>(() => oPackage.Programs.Get("Patch"));
+			Assert.Throws<ManagementException>(() => oPackage.Programs.Get("Tools\\Patch \"quiet\""));
 		}
 
 		[Fact]

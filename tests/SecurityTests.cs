@@ -107,6 +107,13 @@ namespace Automation.Tests
 			Assert.True(oCollection.Advertise);
 			Assert.False(oCollection.Read);
 
+			SMSCollectionPermissions oFiles = new SMSCollectionPermissions();
+			oFiles.ViewCollectedFiles = true;
+			Site.Connect().Security.Collections.SetUserPermissions("CORP\\filereader", oFiles);
+			SMSCollectionPermissions oFilesRead = Site.Connect().Security.Collections.GetUserPermissions("CORP\\filereader");
+			Assert.False(oFilesRead.DeleteResources);
+			Assert.Equal("View Collected Files", oFilesRead.ToString());
+
 			SMSPackagePermissions oPackage = new SMSPackagePermissions(true);
 			Assert.Equal("Read, Modify, Delete, Administer, Create, Delegate, Distribute, Manage Folders", oPackage.ToString());
 			Assert.Equal("(No Permissions)", new SMSSitePermissions(false).ToString());
