@@ -64,8 +64,11 @@ namespace Automation.Tests
 		public void GetListRootsAndDeleteCollections()
 		{
 			SMSProvider oProvider = Site.Connect();
+			SMSCollection oParent = oProvider.Collections.Create("Parent of short lived");
 			SMSCollection oCollection = oProvider.Collections.Create("Short lived");
 			oProvider.Collections.CreateCollectionLink(null, oCollection);
+			oParent.AddChildCollection(oCollection);
+			SMSAdvertisement oAdvert = oProvider.Advertisements.Create("To short lived", oCollection, oProvider.Packages.Create("Short lived").Programs.Create("Run", "run.exe"));
 
 			Assert.Equal("All Systems", oProvider.Collections.Get("SMS00001").Name);
 			Assert.Contains(oProvider.Collections.Cast<SMSCollection>().ToList(), c => c.CollectionID == oCollection.CollectionID);
@@ -76,6 +79,12 @@ namespace Automation.Tests
 			Assert.DoesNotContain(oProvider.Collections.Cast<SMSCollection>().ToList(), c => c.CollectionID == oCollection.CollectionID);
 			Assert.DoesNotContain(oProvider.Collections.RootCollections, c => c.CollectionID == oCollection.CollectionID);
 			Assert.Throws<ManagementException>(() => oProvider.Collections.Get(oCollection.CollectionID));
+			Assert.Empty(oParent.ChildCollections);
+			Assert.DoesNotContain(oProvider.Advertisements.Cast<SMSAdvertisement>(), a => a.AdvertisementID == oAdvert.AdvertisementID);
+
+			// A deleted collection's ID is not given again, so deleting it twice cannot hit a newer one.
+			Assert.NotEqual(oCollection.CollectionID, oProvider.Collections.Create("Next").CollectionID);
+			Assert.Throws<ManagementException>(() => oProvider.Collections.Delete(oCollection));
 		}
 
 		[Fact]
@@ -130,6 +139,11 @@ namespace Automation.Tests
 			oLimited.CollectionRules.Add(new SMSCollectionRuleQuery(oCollection.CollectionID, "select * from SMS_R_System where Client = 1", "Clients among them"));
 			oLimited.Save();
 			Assert.Equal(new[] { 1, 2 }, oLimited.Members.Select(m => m.ResourceID).ToArray());
+
+			SMSCollection oNamed = oProvider.Collections.Create("Named");
+			oNamed.CollectionRules.Add(new SMSCollectionRuleQuery("", "select * from SMS_R_System where SMS_R_System.Name like \"wks_0%\" and Client = 1 or Name = \"SRV001\"", "By name"));
+			oNamed.Save();
+			Assert.Equal(new[] { 1, 2, 3 }, oNamed.Members.Select(m => m.ResourceID).ToArray());
 		}
 	}
 }

@@ -74,11 +74,16 @@ namespace Automation.Tests
 			SMSSiteSettings oSite = Open();
 			Assert.Equal(new[] { "PR1", "SEC" }, oSite.ChildSites.Select(s => s.SiteCode).ToArray());
 			Assert.Equal(new[] { "PR1", "SEC" }, oSite.DescendingSites.Select(s => s.SiteCode).ToArray());
-			Assert.Equal(new[] { "PR1" }, oSite.ChildPrimarySites.Select(s => s.SiteCode).ToArray());
+			SMSSiteSettings oPrimary = Assert.Single(oSite.ChildPrimarySites);
+			Assert.Equal("PR1", oPrimary.SiteCode);
+			Assert.Equal("Branch primary site", oPrimary.Comment);
+			Assert.Equal("PR1SQL", oPrimary.SQLServer);
+			Assert.Equal("SMS_PR1", oPrimary.SQLDatabase);
 			SMSSiteSettings oSecondary = Assert.Single(oSite.ChildSecondarySites);
 			Assert.Equal("SECSERVER", oSecondary.SiteServer);
 			Assert.Equal(new[] { "ABC", "PR1" }, oSecondary.DescendingSites.Select(s => s.SiteCode).ToArray());
 			Assert.Empty(oSecondary.ChildSites);
+			Assert.Equal("ABC", oSecondary.ParentSiteCode);
 		}
 
 		[Fact]

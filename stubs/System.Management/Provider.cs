@@ -1,7 +1,8 @@
 // Stand-in for WMI and the site's provider (see README.md): what the site's provider does
 // beyond storing objects. It fills generated keys, timestamps and other values it owns on Put,
-// runs the SMS_SiteControlFile session methods and SMS_Package.RefreshPkgSource, and works out
-// the members of a collection (SMS_CM_RES_COLL_<CollectionID>) from the collection's rules.
+// runs the SMS_SiteControlFile session methods and SMS_Package.RefreshPkgSource, deletes what
+// goes with a deleted collection, and works out the members of a collection
+// (SMS_CM_RES_COLL_<CollectionID>) from the collection's rules.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -95,35 +96,35 @@ namespace System.Management
 		/// <summary>
 		/// Fills, where they are not set, the values the provider owns: @id gives the site code
 		/// and the next hex number ("ABC0000A"), @seq the next integer, @site the site code and
-		/// @now the time. A collection also gets its member class and numbers for its new query
-		/// rules.
+		/// @now the time. A number is never given twice: the next one follows the highest handed
+		/// out, seeded or put for that class and property in the namespace, even after it is
+		/// deleted. A collection also gets its member class and numbers for its new query rules.
 		/// </summary>
 		public static void Fill(Repository oRepository, string sNamespace, ManagementBaseObject oObject)
 		{
 			string sSiteCode = Repository.SiteCodeOf(sNamespace);
 			foreach (CimProperty oProperty in oObject.m_oClass.Properties)
 			{
-				if (oProperty.Fill == null || oObject.GetPropertyValue(oProperty.Name) != null)
+				if (oProperty.Fill == null)
 					continue;
-				long iNext = 1;
-				if (oProperty.Fill == "@id" || oProperty.Fill == "@seq")
-					foreach (ManagementBaseObject oOther in oRepository.Rows(sNamespace, oObject.m_sClassName, null))
+				string sKey = sNamespace + "|" + oObject.m_oClass.Name + "." + oProperty.Name;
+				long iLast;
+				oRepository.HighestKeys.TryGetValue(sKey, out iLast);
+				if (oObject.GetPropertyValue(oProperty.Name) == null)
+					switch (oProperty.Fill)
 					{
-						long iUsed;
-						string sUsed = Convert.ToString(oOther.GetPropertyValue(oProperty.Name), CultureInfo.InvariantCulture);
-						if (oProperty.Fill == "@id" && sUsed.StartsWith(sSiteCode, StringComparison.OrdinalIgnoreCase)
-							&& long.TryParse(sUsed.Substring(sSiteCode.Length), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out iUsed))
-							iNext = Math.Max(iNext, iUsed + 1);
-						else if (oProperty.Fill == "@seq" && long.TryParse(sUsed, out iUsed))
-							iNext = Math.Max(iNext, iUsed + 1);
+						case "@id": oObject.SetPropertyValue(oProperty.Name, sSiteCode + (iLast + 1).ToString("X5", CultureInfo.InvariantCulture)); break;
+						case "@seq": oObject.SetPropertyValue(oProperty.Name, iLast + 1); break;
+						case "@site": oObject.SetPropertyValue(oProperty.Name, sSiteCode); break;
+						case "@now": oObject.SetPropertyValue(oProperty.Name, Now()); break;
 					}
-				switch (oProperty.Fill)
-				{
-					case "@id": oObject.SetPropertyValue(oProperty.Name, sSiteCode + iNext.ToString("X5", CultureInfo.InvariantCulture)); break;
-					case "@seq": oObject.SetPropertyValue(oProperty.Name, iNext); break;
-					case "@site": oObject.SetPropertyValue(oProperty.Name, sSiteCode); break;
-					case "@now": oObject.SetPropertyValue(oProperty.Name, Now()); break;
-				}
+				long iUsed;
+				string sUsed = Convert.ToString(oObject.GetPropertyValue(oProperty.Name), CultureInfo.InvariantCulture);
+				if (oProperty.Fill == "@id" && sUsed.StartsWith(sSiteCode, StringComparison.OrdinalIgnoreCase)
+					&& long.TryParse(sUsed.Substring(sSiteCode.Length), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out iUsed))
+					oRepository.HighestKeys[sKey] = Math.Max(iLast, iUsed);
+				else if (oProperty.Fill == "@seq" && long.TryParse(sUsed, out iUsed))
+					oRepository.HighestKeys[sKey] = Math.Max(iLast, iUsed);
 			}
 			if (oObject.m_sClassName == "SMS_Collection")
 			{
@@ -141,6 +142,32 @@ namespace System.Management
 							oRule.SetPropertyValue("QueryID", iNextQueryID++);
 				}
 			}
+		}
+		#endregion
+
+		#region Delete
+		/// <summary>
+		/// What the site deletes with an object: with a collection, its links as parent and as
+		/// child, and the advertisements to it.
+		/// </summary>
+		public static bool GoesWith(ManagementBaseObject oObject, ManagementBaseObject oDeleted)
+		{
+			if (oDeleted.m_oClass.Name != "SMS_Collection")
+				return false;
+			string sID = (string) oDeleted.GetPropertyValue("CollectionID");
+			switch (oObject.m_oClass.Name)
+			{
+				case "SMS_CollectToSubCollect":
+					return Names(oObject, "parentCollectionID", sID) || Names(oObject, "subCollectionID", sID);
+				case "SMS_Advertisement":
+					return Names(oObject, "CollectionID", sID);
+			}
+			return false;
+		}
+
+		private static bool Names(ManagementBaseObject oObject, string sProperty, string sID)
+		{
+			return string.Equals((string) oObject.GetPropertyValue(sProperty), sID, StringComparison.OrdinalIgnoreCase);
 		}
 		#endregion
 

@@ -33,6 +33,10 @@ namespace System.Management
 		public readonly Schema Schema;
 		private Dictionary<string, List<ManagementBaseObject>> m_dStores = new Dictionary<string, List<ManagementBaseObject>>();
 		private Dictionary<string, List<Held>> m_dSessions = new Dictionary<string, List<Held>>();
+		/// <summary>
+		/// The highest generated key given so far, by namespace, class and property.
+		/// </summary>
+		public readonly Dictionary<string, long> HighestKeys = new Dictionary<string, long>(StringComparer.OrdinalIgnoreCase);
 
 		/// <summary>
 		/// A site control item put or deleted under a session: Object is the new item, or null
@@ -277,7 +281,7 @@ namespace System.Management
 				if (alHeld != null && IsSiteControlItem(oObject.m_sClassName))
 					Hold(alHeld, sNamespace, oObject).Object = null;
 				else
-					Store(sNamespace).RemoveAll(o => IdentityOf(o) == sIdentity);
+					Store(sNamespace).RemoveAll(o => IdentityOf(o) == sIdentity || Provider.GoesWith(o, oObject));
 			}
 		}
 

@@ -1,11 +1,13 @@
 // Stand-in for WMI and the site's provider (see README.md): the WQL the library sends.
 // SELECT *, a property list or alias.*; FROM class [AS alias]; INNER JOIN class AS b ON a.p = b.q;
-// WHERE comparisons (= and !=) joined by AND, over qualified or bare property names, double- or
-// single-quoted strings with \" and \\ escapes, bare numbers and TRUE/FALSE. Keywords in any case.
+// WHERE comparisons (=, != and LIKE) joined by AND and OR, AND binding tighter, over qualified or
+// bare property names, double- or single-quoted strings with \" and \\ escapes, bare numbers and
+// TRUE/FALSE. Keywords in any case.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace System.Management
 {
@@ -33,7 +35,7 @@ namespace System.Management
 			public Operand Right;
 		}
 
-		private static readonly string[] s_aKeywords = { "SELECT", "FROM", "AS", "INNER", "JOIN", "ON", "WHERE", "AND" };
+		private static readonly string[] s_aKeywords = { "SELECT", "FROM", "AS", "INNER", "JOIN", "ON", "WHERE", "AND", "OR", "LIKE" };
 
 		private string m_sQuery;
 		private List<Token> m_alTokens = new List<Token>();
@@ -42,7 +44,7 @@ namespace System.Management
 		private List<Operand> m_alColumns = new List<Operand>();
 		private string m_sClass, m_sAlias, m_sJoinClass, m_sJoinAlias;
 		private Condition m_oOn = null;
-		private List<Condition> m_alWhere = new List<Condition>();
+		private List<List<Condition>> m_alWhere = new List<List<Condition>>(); // OR of ANDs
 		#endregion
 
 		#region Run
@@ -57,7 +59,8 @@ namespace System.Management
 			CimClass oJoinClass = oQuery.m_sJoinClass == null ? null : oRepository.Schema.Find(oQuery.m_sJoinClass);
 			foreach (Operand oColumn in oQuery.m_alColumns)
 				oQuery.Check(oColumn, oClass, oJoinClass);
-			List<Condition> alConditions = new List<Condition>(oQuery.m_alWhere);
+			List<Condition> alConditions = new List<Condition>();
+			oQuery.m_alWhere.ForEach(alConditions.AddRange);
 			if (oQuery.m_oOn != null)
 				alConditions.Add(oQuery.m_oOn);
 			foreach (Condition oCondition in alConditions)
@@ -77,7 +80,7 @@ namespace System.Management
 						if (oQuery.Test(oQuery.m_oOn, new ManagementBaseObject[] { oRow, oJoined }))
 							alBindings.Add(new ManagementBaseObject[] { oRow, oJoined });
 				foreach (ManagementBaseObject[] aBinding in alBindings)
-					if (oQuery.m_alWhere.TrueForAll(c => oQuery.Test(c, aBinding)))
+					if (oQuery.m_alWhere.Count == 0 || oQuery.m_alWhere.Exists(a => a.TrueForAll(c => oQuery.Test(c, aBinding))))
 						alResults.Add(oQuery.IsJoinName(oQuery.m_sProjectionAlias) ? aBinding[1] : aBinding[0]);
 			}
 			return alResults;
@@ -128,6 +131,8 @@ namespace System.Management
 			// As in WQL, a comparison with NULL is never true.
 			if (oLeft == null || oRight == null)
 				return false;
+			if (oCondition.Operator == "LIKE")
+				return Like(Convert.ToString(oLeft, CultureInfo.InvariantCulture), Convert.ToString(oRight, CultureInfo.InvariantCulture));
 			return Equal(oLeft, oRight) == (oCondition.Operator == "=");
 		}
 
@@ -146,6 +151,15 @@ namespace System.Management
 			if (ToNumber(oLeft, out dLeft) && ToNumber(oRight, out dRight) && !(oLeft is string && oRight is string))
 				return dLeft == dRight;
 			return string.Equals(Convert.ToString(oLeft, CultureInfo.InvariantCulture), Convert.ToString(oRight, CultureInfo.InvariantCulture), StringComparison.OrdinalIgnoreCase);
+		}
+
+		/// <summary>
+		/// % stands for any run of characters and _ for one; case is not regarded.
+		/// </summary>
+		private static bool Like(string sValue, string sPattern)
+		{
+			string sRegex = "^" + Regex.Escape(sPattern).Replace("%", ".*").Replace("_", ".") + "$";
+			return Regex.IsMatch(sValue, sRegex, RegexOptions.IgnoreCase | RegexOptions.Singleline);
 		}
 
 		private static bool ToBool(object oValue, out bool bValue)
@@ -203,8 +217,14 @@ namespace System.Management
 			}
 			if (Take("WHERE"))
 			{
-				do m_alWhere.Add(Comparison());
-				while (Take("AND"));
+				do
+				{
+					List<Condition> alAnd = new List<Condition>();
+					do alAnd.Add(Comparison());
+					while (Take("AND"));
+					m_alWhere.Add(alAnd);
+				}
+				while (Take("OR"));
 			}
 			if (m_iPos < m_alTokens.Count)
 				Fail();
@@ -352,10 +372,15 @@ namespace System.Management
 			Condition oCondition = new Condition();
 			oCondition.Left = Term();
 			Token oToken = Peek();
-			if (oToken == null || oToken.Kind != 'p' || (oToken.Text != "=" && oToken.Text != "!="))
+			if (Take("LIKE"))
+				oCondition.Operator = "LIKE";
+			else if (oToken == null || oToken.Kind != 'p' || (oToken.Text != "=" && oToken.Text != "!="))
 				Fail();
-			m_iPos++;
-			oCondition.Operator = oToken.Text;
+			else
+			{
+				m_iPos++;
+				oCondition.Operator = oToken.Text;
+			}
 			oCondition.Right = Term();
 			return oCondition;
 		}
