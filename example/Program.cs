@@ -30,8 +30,8 @@ namespace Example
 			foreach (SMSCollectionMember oMember in oCollection.Members)
 				Console.WriteLine("Member of " + oCollection.CollectionID + ": " + oMember.Name + " (" + oMember.ResourceID + ")");
 
-			SMSSiteSettings oSiteSettings = oProvider.GetSiteSettings();
-			Console.WriteLine("Site type: " + oSiteSettings.SiteType + ", SQL server: " + oSiteSettings.SQLServer + ", database: " + oSiteSettings.SQLDatabase);
+			using (SMSSiteSettings oSiteSettings = oProvider.GetSiteSettings())
+				Console.WriteLine("Site type: " + oSiteSettings.SiteType + ", SQL server: " + oSiteSettings.SQLServer + ", database: " + oSiteSettings.SQLDatabase);
 		}
 	}
 }

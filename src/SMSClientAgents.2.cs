@@ -514,7 +514,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 		/// Convenience property for configuring inventory of all client hard disks
 		/// </summary>
 		public bool InventoryAllClientHardDisks
-		{get{return (Path=="*");} set{Path="*";} }
+		{get{return (Path=="*");} set{if(value) Path="*"; else if(Path=="*") Path="";} }
 		public SMSInventoriedFileType(string sName, string sPath, bool bIncludeSubDirectories, bool bExcludeEncryptedAndCompressedFiles, bool bExcludeFilesInWindowsDirectory)
 		{
 			Name=sName; Path=sPath; IncludeSubDirectories=bIncludeSubDirectories; ExcludeEncryptedAndCompressedFiles=bExcludeEncryptedAndCompressedFiles; ExcludeFilesInWindowsDirectory=bExcludeFilesInWindowsDirectory;
@@ -602,7 +602,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 		/// Convenience property for configuring inventory of all client hard disks
 		/// </summary>
 		public bool InventoryAllClientHardDisks
-		{get{return (Path=="*");} set{Path="*";} }
+		{get{return (Path=="*");} set{if(value) Path="*"; else if(Path=="*") Path="";} }
 		public SMSCollectedFileType(string sName, string sPath, bool bIncludeSubDirectories, bool bExcludeEncryptedAndCompressedFiles, int iMaxSize)
 		{
 			Name=sName; Path=sPath; IncludeSubDirectories=bIncludeSubDirectories; ExcludeEncryptedAndCompressedFiles=bExcludeEncryptedAndCompressedFiles; MaxSize=iMaxSize;

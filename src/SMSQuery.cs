@@ -63,7 +63,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 			m_sQueryID = (string) oQuery.GetPropertyValue("QueryID");
 
 			// This mapping must stay the mirror of the switch in Save; a target class not listed
-			// here loads as Unspecified, which Save then writes back as an empty class name.
+			// here loads as Unspecified and is kept, so Save writes it back unchanged.
 			switch ((string) oQuery.GetPropertyValue("TargetClassName"))
 			{
 				case "SMS_Advertisement":
@@ -95,6 +95,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 					break;
 				default:
 					ObjectType = QueryObjectTypes.Unspecified;
+					m_sUnlistedTargetClass = (string) oQuery.GetPropertyValue("TargetClassName");
 					break;
 			}
 
@@ -133,9 +134,9 @@ namespace Microsoft.SystemsManagementServer.Automation
 			oQuery.SetPropertyValue("Comments",Comment);
 			oQuery.SetPropertyValue("Expression",SQLExpression);
 
-			// Unspecified, or any value not listed, falls through and writes an empty target class
-			// name.
-			string sTargetClass = "";
+			// Unspecified, or any value not listed, falls through and writes the target class that
+			// Load did not map, or an empty name when Load mapped it.
+			string sTargetClass = m_sUnlistedTargetClass;
 			switch (ObjectType)
 			{
 				case QueryObjectTypes.Advertisement:
@@ -246,6 +247,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 		#endregion
 
 		private string m_sQueryID;
+		private string m_sUnlistedTargetClass = "";
 
 		/// <summary>
 		/// These fields are edited in memory only; nothing reaches the server until Save is called.

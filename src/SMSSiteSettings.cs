@@ -15,7 +15,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 	/// Class SMS_Site "is not intended for public use". It should not be exposed in an SMS
 	/// administrative UI.
 	/// </summary>
-	public class SMSSiteSettings 
+	public class SMSSiteSettings : IDisposable
 	{
 		//--------------------------------
 		// member variables
@@ -361,6 +361,15 @@ namespace Microsoft.SystemsManagementServer.Automation
 			m_oWMIContext = null;
 			m_oProvider = null;
 		} // destructor
+
+		/// <summary>
+		/// Dispose removes the session lock at once, rather than when the finalizer runs.
+		/// </summary>
+		public void Dispose()
+		{
+			ReleaseSessionHandle ();
+			GC.SuppressFinalize( this );
+		} // Dispose
 
 		/// <summary>
 		/// EscapeWql escapes backslashes and double quotes of a value placed inside a quoted WQL string or object path key.

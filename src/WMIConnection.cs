@@ -44,9 +44,12 @@ namespace Microsoft.SystemsManagementServer.Automation
 		public void Connect(string sNameSpace, string sUserName, string sPassWord)
 		{
 			ConnectionOptions oOptions = new ConnectionOptions();
-			// Credentials are only set when the path names another machine; for example a path
-			// like \\THISHOST\root\... on host THISHOST connects without a user name or password.
-			if(!sNameSpace.ToUpper().StartsWith(@"\\" + System.Environment.MachineName.ToUpper() + @"\"))
+			// Credentials are only set when the path names another machine; a relative path, or
+			// \\THISHOST\root\..., \\.\root\... or \\LOCALHOST\root\... on host THISHOST, connects
+			// without a user name or password.
+			string sPath = sNameSpace.ToUpper();
+			if(sPath.StartsWith(@"\\") && !sPath.StartsWith(@"\\" + System.Environment.MachineName.ToUpper() + @"\")
+				&& !sPath.StartsWith(@"\\.\") && !sPath.StartsWith(@"\\LOCALHOST\"))
 			{
 				oOptions.Username = sUserName;
 				oOptions.Password = sPassWord;

@@ -37,6 +37,14 @@ namespace Automation.Tests
 			Assert.Equal("", oPrompting.LimitToCollectionID);
 			Assert.Equal(QueryObjectTypes.Unspecified, oPrompting.ObjectType);
 
+			// A target class that no ObjectType names is written back as it stands.
+			string sPath = "SMS_Query.QueryID=\"" + oQuery.QueryID + "\"";
+			ManagementObject oStored = oProvider.Connection.GetObject(sPath);
+			oStored.SetPropertyValue("TargetClassName", "SMS_R_Device");
+			oStored.Put(new PutOptions(oProvider.Context));
+			oProvider.Queries.Get(oQuery.QueryID).Save();
+			Assert.Equal("SMS_R_Device", oProvider.Connection.GetObject(sPath).GetPropertyValue("TargetClassName"));
+
 			oProvider.Queries.Delete(oPrompting);
 			Assert.DoesNotContain(oProvider.Queries.Cast<SMSQuery>(), q => q.QueryID == oQuery.QueryID);
 			Assert.Throws<ManagementException>(() => oProvider.Queries.Get(oQuery.QueryID));

@@ -60,8 +60,11 @@ namespace Automation.Tests
 			Assert.Equal("*.exe", oSoftware.InventoriedFileTypes[0].Name);
 			Assert.True(oSoftware.InventoriedFileTypes[0].InventoryAllClientHardDisks);
 			oSoftware.ReportFileDetails = false;
-			oSoftware.InventoriedFileTypes.Add(new SMSInventoriedFileType("*.dll", "C:\\Program Files", true, false, true));
-			oSoftware.CollectedFileTypes.Add(new SMSCollectedFileType("boot.ini", "C:\\", false, false, 100));
+			SMSInventoriedFileType oNewDlls = new SMSInventoriedFileType("*.dll", "C:\\Program Files", true, false, true);
+			SMSCollectedFileType oBootIni = new SMSCollectedFileType("boot.ini", "C:\\", false, false, 100);
+			oNewDlls.InventoryAllClientHardDisks = oBootIni.InventoryAllClientHardDisks = false;
+			oSoftware.InventoriedFileTypes.Add(oNewDlls);
+			oSoftware.CollectedFileTypes.Add(oBootIni);
 			oSoftware.SaveSettings();
 
 			SMSSoftwareMeteringClientAgent oMetering = oAgents.SoftwareMetering;
@@ -80,6 +83,7 @@ namespace Automation.Tests
 			Assert.Equal("C:\\Program Files", oDlls.Path);
 			Assert.True(oDlls.IncludeSubDirectories && !oDlls.ExcludeEncryptedAndCompressedFiles && oDlls.ExcludeFilesInWindowsDirectory);
 			Assert.Equal(100, oAgain.SoftwareInventory.CollectedFileTypes[0].MaxSize);
+			Assert.Equal("C:\\", oAgain.SoftwareInventory.CollectedFileTypes[0].Path);
 			Assert.Null(oAgain.SoftwareMetering.DataCollectionSchedule);
 			Assert.NotNull(oAgain.SoftwareMetering.MeteringRulesDownloadSchedule);
 		}
