@@ -190,8 +190,8 @@ namespace Microsoft.SystemsManagementServer.Automation
 
 		public SMSCollection Get(string sCollectionID)
 		{
-			string sQuery = "SMS_Collection.CollectionID=\"" + EscapeKeyValue(sCollectionID) + "\"";
-			ManagementObject oCollection = m_oProvider.Connection.GetObject(sQuery, m_oProvider.Context);
+			string sPath = "SMS_Collection.CollectionID=\"" + EscapeKeyValue(sCollectionID) + "\"";
+			ManagementObject oCollection = m_oProvider.Connection.GetObject(sPath, m_oProvider.Context);
 			return new SMSCollection(m_oProvider, oCollection, true);
 		}
 

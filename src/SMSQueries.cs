@@ -31,8 +31,8 @@ namespace Microsoft.SystemsManagementServer.Automation
 		{
 			// The query ID is escaped before being placed inside the quoted key of the object
 			// path.
-			string sAd = "SMS_Query.QueryID=\"" + SDKHelper.EscapeWMIString(sQueryID) + "\"";
-			ManagementObject oQuery=m_oProvider.Connection.GetObject(sAd,m_oProvider.Context);
+			string sPath = "SMS_Query.QueryID=\"" + SDKHelper.EscapeWMIString(sQueryID) + "\"";
+			ManagementObject oQuery=m_oProvider.Connection.GetObject(sPath,m_oProvider.Context);
 			return(new SMSQuery(m_oProvider,oQuery));
 		}
 
