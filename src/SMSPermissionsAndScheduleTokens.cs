@@ -229,8 +229,7 @@ namespace Microsoft.SystemsManagementServer.Automation
       switch( uiRecurType )
       {
         case SCHED_TOKEN_RECUR_NONE:
-          SMSScheduleToken_NonRecurring nr = new SMSScheduleToken_NonRecurring( dtStartTime, bIsUTC );
-          oToken = nr;
+          oToken = new SMSScheduleToken_NonRecurring( dtStartTime, bIsUTC );
           break;
         case SCHED_TOKEN_RECUR_INTERVAL:
 
@@ -246,16 +245,14 @@ namespace Microsoft.SystemsManagementServer.Automation
           if ( uiMinuteSpan != 0 ) { eIntervalType = IntervalTypes.Minutes; uiInterval = uiMinuteSpan; }
           else if ( uiHourSpan != 0 ) { eIntervalType = IntervalTypes.Hours; uiInterval = uiHourSpan; }
           
-          SMSScheduleToken_RecurInterval ri = new SMSScheduleToken_RecurInterval( eIntervalType, (int)uiInterval, dtStartTime, bIsUTC );
-          oToken = ri;
+          oToken = new SMSScheduleToken_RecurInterval( eIntervalType, (int)uiInterval, dtStartTime, bIsUTC );
           break;
         case SCHED_TOKEN_RECUR_WEEKLY:
           uint uiWeekDayWeekly = ( ( uiSecondDword >> 16 ) & MASKBITS_3 );
           uint uiNumberOfWeeksWeekly = ( ( uiSecondDword >> 13 ) & MASKBITS_3 );
           WeekDays eWeekDayWeekly = GetWeekDayFromID( uiWeekDayWeekly );
           
-          SMSScheduleToken_RecurWeekly rw = new SMSScheduleToken_RecurWeekly( eWeekDayWeekly, (int)uiNumberOfWeeksWeekly, dtStartTime, bIsUTC );
-          oToken = rw;
+          oToken = new SMSScheduleToken_RecurWeekly( eWeekDayWeekly, (int)uiNumberOfWeeksWeekly, dtStartTime, bIsUTC );
           break;
         case SCHED_TOKEN_RECUR_MONTHLY_BY_WEEKDAY:
           uint uiWeekDayMonthlyWeekday = ( ( uiSecondDword >> 16 ) & MASKBITS_3 );
@@ -264,15 +261,13 @@ namespace Microsoft.SystemsManagementServer.Automation
           WeekDays eWeekDayMonthlyWeekday = GetWeekDayFromID( uiWeekDayMonthlyWeekday );
           WeekOrders eWeekOrderMonthlyWeekday = GetWeekOrderFromID( uiWeekOrderMonthlyWeekday );
 
-          SMSScheduleToken_RecurMonthlyByWeekday rmw = new SMSScheduleToken_RecurMonthlyByWeekday( eWeekDayMonthlyWeekday, eWeekOrderMonthlyWeekday, (int)uiNumberOfMonthsMonthlyWeekday, dtStartTime, bIsUTC );
-          oToken = rmw;
+          oToken = new SMSScheduleToken_RecurMonthlyByWeekday( eWeekDayMonthlyWeekday, eWeekOrderMonthlyWeekday, (int)uiNumberOfMonthsMonthlyWeekday, dtStartTime, bIsUTC );
           break;
         case SCHED_TOKEN_RECUR_MONTHLY_BY_DATE:
           uint uiMonthDayMonthlyDate = ( ( uiSecondDword >> 14 ) & MASKBITS_5 );
           uint uiNumberOfMonthsMonthlyDate = ( ( uiSecondDword >> 10 ) & MASKBITS_4 );
 
-          SMSScheduleToken_RecurMonthlyByDate rmd = new SMSScheduleToken_RecurMonthlyByDate( (int)uiMonthDayMonthlyDate, (int)uiNumberOfMonthsMonthlyDate, dtStartTime, bIsUTC );
-          oToken = rmd;
+          oToken = new SMSScheduleToken_RecurMonthlyByDate( (int)uiMonthDayMonthlyDate, (int)uiNumberOfMonthsMonthlyDate, dtStartTime, bIsUTC );
           break;
         default:
           throw new ArgumentException( "Invalid Schedule Token" );
@@ -606,9 +601,9 @@ namespace Microsoft.SystemsManagementServer.Automation
       {
         // The minute span is 6 bits (0..63), while the hour and day spans are 5 bits (0..31).
         // Larger intervals wrap silently: 40 hours are stored as 40 & 0x1F = 8.
-        case IntervalTypes.Minutes: uiSchedType = uiSchedType | (uint)((this.Interval & 0x3F) << 13); break;
-        case IntervalTypes.Hours: uiSchedType = uiSchedType | (uint)((this.Interval & 0x1F) << 8); break;
-        case IntervalTypes.Days: uiSchedType = uiSchedType | (uint)((this.Interval & 0x1F) << 3); break;
+        case IntervalTypes.Minutes: uiSchedType = uiSchedType | (uint)((this.Interval & MASKBITS_6) << 13); break;
+        case IntervalTypes.Hours: uiSchedType = uiSchedType | (uint)((this.Interval & MASKBITS_5) << 8); break;
+        case IntervalTypes.Days: uiSchedType = uiSchedType | (uint)((this.Interval & MASKBITS_5) << 3); break;
       }
       return uiSchedType;
     }
@@ -674,9 +669,9 @@ namespace Microsoft.SystemsManagementServer.Automation
     internal override uint EncodeSecondDWORD()
     {
       uint uiSchedType = SCHED_TOKEN_RECUR_WEEKLY << 19;
-      uiSchedType = uiSchedType | ( ( GetIDForWeekDay( this.WeekDay ) & 0x7 ) << 16 );
+      uiSchedType = uiSchedType | ( ( GetIDForWeekDay( this.WeekDay ) & MASKBITS_3 ) << 16 );
       // NumberOfWeeks has 3 bits, so only 0..7 survive. For example, 9 weeks encodes as 1.
-      uiSchedType = uiSchedType | ( (uint)( ( this.NumberOfWeeks & 0x7 ) << 13 ) );
+      uiSchedType = uiSchedType | ( (uint)( ( this.NumberOfWeeks & MASKBITS_3 ) << 13 ) );
 
       return uiSchedType;
     }
@@ -742,11 +737,11 @@ namespace Microsoft.SystemsManagementServer.Automation
     internal override uint EncodeSecondDWORD()
     {
       uint uiSchedType = SCHED_TOKEN_RECUR_MONTHLY_BY_WEEKDAY << 19;
-      uiSchedType = uiSchedType | ( ( GetIDForWeekDay( this.WeekDay ) & 0x7 ) << 16 );
+      uiSchedType = uiSchedType | ( ( GetIDForWeekDay( this.WeekDay ) & MASKBITS_3 ) << 16 );
       // NumberOfMonths is 4 bits (0..15). The week order, at bit 9, is 3 bits and holds 0 for
       // Last.
-      uiSchedType = uiSchedType | ( (uint)( ( this.NumberOfMonths & 0xF ) << 12 ) );
-      uiSchedType = uiSchedType | ( ( GetIDForWeekOrder( this.WeekOrder ) & 0x7 ) << 9 );
+      uiSchedType = uiSchedType | ( (uint)( ( this.NumberOfMonths & MASKBITS_4 ) << 12 ) );
+      uiSchedType = uiSchedType | ( ( GetIDForWeekOrder( this.WeekOrder ) & MASKBITS_3 ) << 9 );
       
       return uiSchedType;
     }
@@ -809,8 +804,8 @@ namespace Microsoft.SystemsManagementServer.Automation
       uint uiSchedType = SCHED_TOKEN_RECUR_MONTHLY_BY_DATE << 19;
 
       // MonthDay is 5 bits (0..31), and 0 means the last day of the month, as ToString shows.
-      uiSchedType = uiSchedType | (uint)( ( this.MonthDay & 0x1F ) << 14 );
-      uiSchedType = uiSchedType | (uint)( ( this.NumberOfMonths & 0xF ) << 10 );
+      uiSchedType = uiSchedType | (uint)( ( this.MonthDay & MASKBITS_5 ) << 14 );
+      uiSchedType = uiSchedType | (uint)( ( this.NumberOfMonths & MASKBITS_4 ) << 10 );
 
       return uiSchedType;
     }
