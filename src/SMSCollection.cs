@@ -164,7 +164,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 			// A server value of 1 maps to Manual and any other value maps to Periodic; Save writes
 			// 1 and 2 back for these two cases.
 			uint eRefreshType = (uint)oCollection.GetPropertyValue("RefreshType");
-			if (eRefreshType == 1)
+			if (eRefreshType == (uint) CollectionRefreshTypes.Manual)
 				m_eRefreshType = CollectionRefreshTypes.Manual;
 			else
 				m_eRefreshType = CollectionRefreshTypes.Periodic;
@@ -283,7 +283,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 			{
 				// A null schedule always saves as a manual refresh, whatever RefreshType is set
 				// to.
-				oCollection.SetPropertyValue("RefreshType", (uint) 1); // must be manual refresh
+				oCollection.SetPropertyValue("RefreshType", (uint) CollectionRefreshTypes.Manual); // must be manual refresh
 				oCollection.SetPropertyValue("RefreshSchedule", null);
 			}
 			else
@@ -294,9 +294,9 @@ namespace Microsoft.SystemsManagementServer.Automation
 
 				// Set the refresh type
 				if (this.m_eRefreshType == CollectionRefreshTypes.Manual)
-					oCollection.SetPropertyValue("RefreshType", (uint) 1);
+					oCollection.SetPropertyValue("RefreshType", (uint) CollectionRefreshTypes.Manual);
 				else
-					oCollection.SetPropertyValue("RefreshType", (uint) 2);
+					oCollection.SetPropertyValue("RefreshType", (uint) CollectionRefreshTypes.Periodic);
 			}
 
 			// Set the membership rules

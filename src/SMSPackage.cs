@@ -256,7 +256,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 			ShareName = (String) oPackage.GetPropertyValue("ShareName");
 			// Any share type other than 1 is treated as a custom share.
 			int iShareType = (int) (uint) oPackage.GetPropertyValue("ShareType");
-			if (iShareType == (int) 1)
+			if (iShareType == (int) PackageShareTypes.CommonShare)
 				ShareType = PackageShareTypes.CommonShare;
 			else
 				ShareType = PackageShareTypes.CustomShare;

@@ -317,7 +317,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 			// cloned context that carries it. That is how changes made through this instance are
 			// held under the session lock.
 			m_sSessionHandle = GetSessionHandle ();
-			m_oWMIContext.Add( "SessionHandle", (object) m_sSessionHandle);
+			m_oWMIContext.Add( "SessionHandle", m_sSessionHandle);
 
 			// The site control file is reloaded before the site type and SQL settings are read, so
 			// they reflect the latest committed state.
@@ -395,7 +395,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 			ManagementClass SMS_SiteControlFile = Connection.GetClass( "SMS_SiteControlFile", Context );
 			MethodData		method = SMS_SiteControlFile.Methods["RefreshSCF"];
 			ManagementBaseObject  inParams = method.InParameters;
-			inParams.SetPropertyValue( "SiteCode", (object) sSiteCode );
+			inParams.SetPropertyValue( "SiteCode", sSiteCode );
 			// RefreshSCF runs with no timeout, so a provider that never answers blocks this call
 			// indefinitely.
 			SMS_SiteControlFile.InvokeMethod( "RefreshSCF", inParams, new InvokeMethodOptions( Context, ManagementOptions.InfiniteTimeout ) );
@@ -418,7 +418,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 			ManagementClass SMS_SiteControlFile = Connection.GetClass( "SMS_SiteControlFile", Context );
 			MethodData method = SMS_SiteControlFile.Methods["CommitSCF"];
 			ManagementBaseObject  inParams = method.InParameters;
-			inParams.SetPropertyValue( "SiteCode", (object) sSiteCode );
+			inParams.SetPropertyValue( "SiteCode", sSiteCode );
 			// CommitSCF also runs without a timeout. Only changes already Put under this session's
 			// context are committed.
 			SMS_SiteControlFile.InvokeMethod( "CommitSCF", inParams, new InvokeMethodOptions( Context, ManagementOptions.InfiniteTimeout ) );
@@ -477,7 +477,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 			ManagementClass SMS_SiteControlFile = Connection.GetClass( "SMS_SiteControlFile", Context );
 			MethodData method = SMS_SiteControlFile.Methods["ReleaseSessionHandle"];
 			ManagementBaseObject  inParams = method.InParameters;
-			inParams.SetPropertyValue( "SessionHandle", (object) m_sSessionHandle );
+			inParams.SetPropertyValue( "SessionHandle", m_sSessionHandle );
 			TimeSpan timeoutSpan = new TimeSpan(0,1,0);
 
 			ManagementBaseObject result =
@@ -519,9 +519,9 @@ namespace Microsoft.SystemsManagementServer.Automation
 					if ( ((string) embeddedProp.GetPropertyValue ("PropertyName")).ToLower() == sPropName.ToLower() )
 					{
 						// use this same object
-						embeddedProp.SetPropertyValue( "Value", (object) iValue );
-						embeddedProp.SetPropertyValue( "Value1", (object) sValue1 );
-						embeddedProp.SetPropertyValue( "Value2", (object) sValue2 );
+						embeddedProp.SetPropertyValue( "Value", iValue );
+						embeddedProp.SetPropertyValue( "Value1", sValue1 );
+						embeddedProp.SetPropertyValue( "Value2", sValue2 );
 						// The array is written back to the item even though only an element inside
 						// it changed. The caller must still Put the item for the change to reach
 						// the provider.
@@ -536,10 +536,10 @@ namespace Microsoft.SystemsManagementServer.Automation
 			// A new embedded entry is created only when no existing entry matches by name,
 			// case-insensitively.
 			ManagementObject PropertyInstance = PropertyClass.CreateInstance();
-			PropertyInstance.SetPropertyValue( "PropertyName", (object) sPropName );
-			PropertyInstance.SetPropertyValue( "Value", (object) iValue );
-			PropertyInstance.SetPropertyValue( "Value1", (object) sValue1 );
-			PropertyInstance.SetPropertyValue( "Value2", (object) sValue2 );
+			PropertyInstance.SetPropertyValue( "PropertyName", sPropName );
+			PropertyInstance.SetPropertyValue( "Value", iValue );
+			PropertyInstance.SetPropertyValue( "Value1", sValue1 );
+			PropertyInstance.SetPropertyValue( "Value2", sValue2 );
 			
 			if ( propValue == null )
 			{
@@ -584,7 +584,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 					if ( ((string) embeddedProp.GetPropertyValue ("PropertyListName")).ToLower() == sPropListName.ToLower() )
 					{
 						// use this same object
-						embeddedProp.SetPropertyValue( "Values", (object) aValues );
+						embeddedProp.SetPropertyValue( "Values", aValues );
 						oSCFItem.SetPropertyValue( "PropLists", propValue );
 						return;
 					}
@@ -594,8 +594,8 @@ namespace Microsoft.SystemsManagementServer.Automation
 			// create instance, set props, add it
 			ManagementClass PropertyClass = Connection.GetClass( "SMS_EmbeddedPropertyList", Context );
 			ManagementObject PropertyInstance = PropertyClass.CreateInstance();
-			PropertyInstance.SetPropertyValue( "PropertyListName", (object) sPropListName );
-			PropertyInstance.SetPropertyValue( "Values", (object) aValues );
+			PropertyInstance.SetPropertyValue( "PropertyListName", sPropListName );
+			PropertyInstance.SetPropertyValue( "Values", aValues );
 			
 			if ( propValue == null )
 			{
@@ -672,7 +672,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 					if ( ((string) embeddedProp.GetPropertyValue ("ValueName")).ToLower() == sValueName.ToLower() )
 					{
 						// use this same object
-						embeddedProp.SetPropertyValue( "ValueStrings", (object) aValueStrings );
+						embeddedProp.SetPropertyValue( "ValueStrings", aValueStrings );
 						oSCFItem.SetPropertyValue( "RegMultiStringLists", propValue );
 						return;
 					}
@@ -682,8 +682,8 @@ namespace Microsoft.SystemsManagementServer.Automation
 			// create instance, set props, add it
 			ManagementClass PropertyClass = Connection.GetClass( "SMS_Client_Reg_MultiString_List", Context );
 			ManagementObject PropertyInstance = PropertyClass.CreateInstance();
-			PropertyInstance.SetPropertyValue( "ValueName", (object) sValueName );
-			PropertyInstance.SetPropertyValue( "ValueStrings", (object) aValueStrings );
+			PropertyInstance.SetPropertyValue( "ValueName", sValueName );
+			PropertyInstance.SetPropertyValue( "ValueStrings", aValueStrings );
 			
 			if ( propValue == null )
 			{
@@ -1027,7 +1027,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 					throw new ArgumentException ("Changing Site Server security mode to Standard is NOT SUPPORTED!");
 
 				ManagementObject smsSiteDefinition = SMS_SCI_SiteDefinition;
-				SetEmbeddedProperty( smsSiteDefinition, "Security Mode", (int) 0, "Advanced", "" );
+				SetEmbeddedProperty( smsSiteDefinition, "Security Mode", 0, "Advanced", "" );
 				smsSiteDefinition.Put( new PutOptions( Context ) );
 				AutoCommit ();
 			}
@@ -1053,7 +1053,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 				if ( str == null ) 
 					str = "";
 				ManagementObject smsSiteDefinition = SMS_SCI_SiteDefinition;
-				smsSiteDefinition.SetPropertyValue( "ParentSiteCode", (object) str );
+				smsSiteDefinition.SetPropertyValue( "ParentSiteCode", str );
 				smsSiteDefinition.Put( new PutOptions( Context ) );
 				AutoCommit ();
 			}
@@ -1070,7 +1070,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 				ManagementObject obj = SMS_Site;
 				// SiteName is written to SMS_Site and is not auto-committed, unlike the settings
 				// stored in the site control file.
-				obj.SetPropertyValue( "SiteName", (object) str );
+				obj.SetPropertyValue( "SiteName", str );
 				obj.Put( new PutOptions( Context ) ); // set it
 			}
 		} // string SiteName
