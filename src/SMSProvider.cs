@@ -117,8 +117,7 @@ namespace Microsoft.SystemsManagementServer.Automation
 
 			m_sSiteServer = sSiteServer.ToUpper();
 			
-			WMIConnection oSMS = null;
-			oSMS = new WMIConnection(@"\\" + m_sSiteServer + @"\root\sms", sWMIUsername, sWMIPassword);
+			WMIConnection oSMS = new WMIConnection(@"\\" + m_sSiteServer + @"\root\sms", sWMIUsername, sWMIPassword);
 			
 			ManagementObjectCollection oProvs = oSMS.ExecuteQuery(@"SELECT * FROM SMS_ProviderLocation WHERE ProviderForLocalSite=""TRUE""");
 			// Only the first provider row is used. If the query returns no rows, the machine and
